@@ -8,7 +8,7 @@ using Microsoft.Office.Tools.Outlook;
 using System.Data;
 
 
-using Finisar.SQLite;
+using System.Data.SQLite;
 using System.Reflection;
 using Microsoft.Win32;
 using System.Security;
@@ -25,9 +25,9 @@ namespace InboxTool
     {
         public string lisV = "V1.5";
 
-        private Finisar.SQLite.SQLiteConnection objConnection = null;
-        private Finisar.SQLite.SQLiteCommand objCmd = null;
-        private Finisar.SQLite.SQLiteDataReader objReader = null;
+        private System.Data.SQLite.SQLiteConnection objConnection = null;
+        private System.Data.SQLite.SQLiteCommand objCmd = null;
+        private System.Data.SQLite.SQLiteDataReader objReader = null;
 
         private HookLibrary.KeyboardHook ctrlMHook;
         private HookLibrary.KeyboardHook ctrlIHook;
@@ -80,7 +80,7 @@ namespace InboxTool
             // get the base folder path and 
             // append the name of the .sqlite file
             Uri ub1 = new Uri(exe.CodeBase);
-            string sourcePath = Path.GetDirectoryName(ub1.LocalPath.ToString()) + @"\IBT.sqlite";
+            string sourcePath = Path.Combine(Path.GetDirectoryName(ub1.LocalPath.ToString()), "IBT.sqlite");
             if (!System.IO.Directory.Exists(folder))
             {
                 System.IO.Directory.CreateDirectory(folder);
@@ -538,7 +538,7 @@ namespace InboxTool
 
             string userLocation = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
-            string sourcePath = userLocation + "\\InboxTool\\IBT.sqlite";
+            string sourcePath = Path.Combine(userLocation, "InboxTool", "IBT.sqlite");
 
 
             returnValue = "Version=3;New=False;Compress=True;";
@@ -559,26 +559,26 @@ namespace InboxTool
         public void setDb()
         {
             string connectionString = this.connString();
-            objConnection = new Finisar.SQLite.SQLiteConnection(connectionString);         
+            objConnection = new System.Data.SQLite.SQLiteConnection(connectionString);         
 
             objConnection.Open();
 
            
             string strSQL = "";
-            objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+            objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
         }
         private void getFolders(string what)
         {
 
             string connectionString = this.connString();
-            objConnection = new Finisar.SQLite.SQLiteConnection(connectionString);         
+            objConnection = new System.Data.SQLite.SQLiteConnection(connectionString);         
 
             objConnection.Open();
 
             string address = "";
             string subject = "";
             string strSQL = "";
-            objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+            objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
             
             
             if (what == "")
@@ -1109,7 +1109,7 @@ namespace InboxTool
             string connectionString=this.connString();
     
 
-            objConnection = new Finisar.SQLite.SQLiteConnection(connectionString);
+            objConnection = new System.Data.SQLite.SQLiteConnection(connectionString);
 
 
             
@@ -1122,7 +1122,7 @@ namespace InboxTool
 
             refreshCount = 3;
 
-            objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+            objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
             objCmd.CommandText = "SELECT * FROM SETTINGS WHERE TITLE='RC'";
 
            
@@ -1142,7 +1142,7 @@ namespace InboxTool
             objReader.Close();
 
 
-            objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+            objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
             objCmd.CommandText = "SELECT * FROM SETTINGS WHERE TITLE='LastDate'";
 
             objReader = objCmd.ExecuteReader();
@@ -1152,7 +1152,7 @@ namespace InboxTool
                 {
                     lastrun = Convert.ToDateTime(objReader.GetString(objReader.GetOrdinal("Content")));
 
-                    if (lastrun.Date.Month >= System.DateTime.Now.Date.Month + refreshCount)
+                    if (System.DateTime.Now >= lastrun.AddMonths(refreshCount))
                     {
                         newRun = true;
                        
@@ -1180,7 +1180,7 @@ namespace InboxTool
                 
                 
                 strSQL = "";
-                objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+                objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
                 objCmd.CommandText = "SELECT * FROM SETTINGS WHERE TITLE='EM'";
                 
                
@@ -1200,7 +1200,7 @@ namespace InboxTool
                 }
                 objReader.Close();
 
-                objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+                objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
                 objCmd.CommandText = "SELECT * FROM SETTINGS WHERE TITLE='L'";
 
 
@@ -1219,7 +1219,7 @@ namespace InboxTool
                 objReader.Close();
 
                 ctrlM = "M";
-                objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+                objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
                 objCmd.CommandText = "SELECT * FROM SETTINGS WHERE TITLE='HM'";
 
 
@@ -1239,7 +1239,7 @@ namespace InboxTool
 
 
                 ctrlI = "S";
-                objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+                objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
                 objCmd.CommandText = "SELECT * FROM SETTINGS WHERE TITLE='HI'";
 
 
@@ -1259,7 +1259,7 @@ namespace InboxTool
 
 
                 ctrlJ = "J";
-                objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+                objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
                 objCmd.CommandText = "SELECT * FROM SETTINGS WHERE TITLE='HJ'";
 
 
@@ -1277,7 +1277,7 @@ namespace InboxTool
                 }
                 objReader.Close();
 
-                objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+                objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
                 objCmd.CommandText = "SELECT * FROM SETTINGS WHERE TITLE='IG'";
 
 
@@ -1306,7 +1306,7 @@ namespace InboxTool
                
 
                 alT=false;
-                objCmd = new Finisar.SQLite.SQLiteCommand(strSQL, objConnection);
+                objCmd = new System.Data.SQLite.SQLiteCommand(strSQL, objConnection);
                 objCmd.CommandText = "SELECT * FROM SETTINGS WHERE TITLE='IK'";
 
 
@@ -1423,6 +1423,40 @@ namespace InboxTool
 
         }
 
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            m_objApp = this.Application;
+            explorer = this.Application.ActiveExplorer();
+
+            checkDB();
+            StartBuildIndex();
+
+            ctrlMHook = new HookLibrary.KeyboardHook(ctrlM);
+            ctrlMHook.KeyPressed += new EventHandler<HookLibrary.KeyboardHookEventArgs>(ctrlMHook_KeyPressed);
+            ctrlIHook = new HookLibrary.KeyboardHook(ctrlI);
+            ctrlIHook.KeyPressed += new EventHandler<HookLibrary.KeyboardHookEventArgs>(ctrlIHook_KeyPressed);
+            ctrlJHook = new HookLibrary.KeyboardHook(ctrlJ);
+            ctrlJHook.KeyPressed += new EventHandler<HookLibrary.KeyboardHookEventArgs>(ctrlJHook_KeyPressed);
+
+            oldBar = explorer.CommandBars.Add(searchTag, missing, missing, true);
+            PacktCustomItem1a = addButton("Move to", ShowProcessDialog);
+            PacktCustomItem2a = addButton("Move and Reply", ShowProcessDialog);
+            PacktCustomItem3a = addButton("Move and Reply with Message", ShowProcessDialog);
+            PacktCustomItem4a = addButton("Reply and Delete", ShowProcessDialog);
+            PacktCustomItem5a = addButton("Jump", Jump);
+            PacktCustomItem5 = addButton("Meeting", CreateMeeting);
+            PacktCustomItem6 = addButton("Settings", ShowSettingsDialog);
+            oldBar.Visible = true;
+        }
+
+        private Office.CommandBarButton addButton(string caption, Office._CommandBarButtonEvents_ClickEventHandler click)
+        {
+            Office.CommandBarButton button = (Office.CommandBarButton)oldBar.Controls.Add(Office.MsoControlType.msoControlButton, missing, missing, missing, true);
+            button.Caption = caption;
+            button.Click += click;
+            return button;
+        }
+
         private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
         {
         }
@@ -1441,7 +1475,7 @@ namespace InboxTool
 
         #endregion
 
-        private static Regex s_CleanSubjectRegex =
+        internal static Regex s_CleanSubjectRegex =
             new Regex(@"\b(\w{2}|fwd):\s*", RegexOptions.Compiled);
     }
 }
