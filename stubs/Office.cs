@@ -12,7 +12,7 @@ namespace Microsoft.Office.Core
     {
         public CommandBar Add(object Name, object Position = null, object MenuBar = null, object Temporary = null)
         {
-            CommandBar bar = new CommandBar { Name = (string)Name };
+            CommandBar bar = new CommandBar();
             base.Add(bar);
             return bar;
         }
@@ -20,7 +20,6 @@ namespace Microsoft.Office.Core
 
     public class CommandBar
     {
-        public string Name;
         public bool Visible;
         public CommandBarControls Controls = new CommandBarControls();
     }

@@ -123,12 +123,13 @@ namespace Microsoft.Office.Interop.Outlook
         // a known address gets its display name
         public bool ResolveAll()
         {
+            bool all = true;
             string name;
             foreach (Recipient recipient in list)
             {
-                if (session.AddressBook.TryGetValue(recipient.Address, out name)) recipient.Name = name;
+                if (session.AddressBook.TryGetValue(recipient.Address, out name)) recipient.Name = name; else all = false;
             }
-            return list.All(r => session.AddressBook.ContainsKey(r.Address));
+            return all;
         }
 
         public override string ToString() { return string.Join("; ", list.Select(r => r.Name)); }
@@ -189,10 +190,9 @@ namespace Microsoft.Office.Interop.Outlook
     public class AppointmentItem
     {
         public Recipients Recipients;
-        public string Subject = "";
 
         public AppointmentItem(NameSpace session) { Recipients = new Recipients(session); }
 
-        public void Display(object Modal = null) { Console.WriteLine("Meeting with " + Recipients + ": " + Subject); }
+        public void Display(object Modal = null) { Console.WriteLine("Meeting with " + Recipients); }
     }
 }

@@ -260,7 +260,7 @@ namespace InboxTool.Tests
             Start(Mailbox());
             Click("Meeting", Mails(OlDefaultFolders.olFolderInbox).ToArray());
 
-            Assert.Equal("Meeting with Bob Stone; Carl Diaz; Eve King:", output.ToString().Trim());
+            Assert.Equal("Meeting with Bob Stone; Carl Diaz; Eve King", output.ToString().Trim());
         }
 
         [Fact]
