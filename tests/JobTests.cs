@@ -309,14 +309,17 @@ namespace InboxTool.Tests
         }
 
         [Fact]
-        public void ARefreshCountThatIsNotANumberFallsBackToThreeMonths()
+        public void TheIndexIsRebuiltRefreshCountMonthsAfterTheLastBuildAndANonNumberMeansThree()
         {
             Setting("RC", "x");
             Setting("LastDate", DateTime.Now.AddMonths(-2).ToString());
             Start(Mailbox());
-
             Assert.Equal(3, addIn.refreshCount);
             Assert.Empty(Sql("SELECT * FROM FOLDERS"));
+
+            Sql("UPDATE SETTINGS SET CONTENT='1' WHERE TITLE='RC'");
+            Start(Mailbox());
+            Assert.Equal(2, Sql("SELECT * FROM FOLDERS").Count);
         }
     }
 }
