@@ -138,7 +138,7 @@ namespace InboxTool
                         {
                             mail.UnRead = false;
                         }
-                        mail.Move(GetFolder(currentFolder));
+                        mail = (Outlook.MailItem)mail.Move(GetFolder(currentFolder));
                         updateDB(mail, currentFolder);
                         if (mode == "REPLYMOVE")
                         {

@@ -209,38 +209,45 @@ namespace InboxTool
 
                 foreach (Outlook.Folder folder in folders)
                 {
-                    exclude = false;
-
-
-
-
-
-                    progress.Text = folder.FullFolderPath;
-                    progress.Update();
-                    //SYNC ISSUES
-                    exclude = !isFolderOk(folder.FullFolderPath);
-
-
-
-                    if (folder.DefaultItemType != Outlook.OlItemType.olMail)
+                    try
                     {
-                        exclude = true;
-
-                    }
+                        exclude = false;
 
 
 
 
-                    if (!exclude)
-                    {
-                        LoopItems(folder.FullFolderPath.ToString(), folder, folder.Items,progress);
-                        if (recursive)
+
+                        progress.Text = folder.FullFolderPath;
+                        progress.Update();
+                        //SYNC ISSUES
+                        exclude = !isFolderOk(folder.FullFolderPath);
+
+
+
+                        if (folder.DefaultItemType != Outlook.OlItemType.olMail)
                         {
-                            loopFolders(progress, folder.Folders, folderStart, recursive);
-
+                            exclude = true;
 
                         }
+
+
+
+
+                        if (!exclude)
+                        {
+                            LoopItems(folder.FullFolderPath.ToString(), folder, folder.Items,progress);
+                            if (recursive)
+                            {
+                                loopFolders(progress, folder.Folders, folderStart, recursive);
+
+
+                            }
+                        }
                     }
+                    catch
+                    {
+                    }
+
                 }
             }
             catch
@@ -410,7 +417,7 @@ namespace InboxTool
                                     objReader.Close();
 
 
-                                    if ((item as Outlook.MailItem).ReceivedTime > received)
+                                    if (found && (item as Outlook.MailItem).ReceivedTime > received)
                                     {
                                         objCmd.CommandText = "UPDATE FOLDERS SET RECEIVED='" + oMail.ReceivedTime + "', RECV=" + oMail.ReceivedTime.Ticks + " WHERE ID=" + recv;
                                         objCmd.ExecuteNonQuery();
@@ -820,7 +827,7 @@ namespace InboxTool
                                  var destinationFolder = process.GetFolder(process.currentFolder);
 
                                  ((Outlook.MailItem)mailItem).UnRead = false;
-                                 ((Outlook.MailItem)mailItem).Move(destinationFolder);
+                                 mailItem = ((Outlook.MailItem)mailItem).Move(destinationFolder);
                                  process.updateDB((Outlook.MailItem)mailItem, process.currentFolder);
                                  Outlook.MailItem nMail = ((Outlook.MailItem)mailItem).ReplyAll();
                                  nMail.Display(false);
@@ -940,7 +947,7 @@ namespace InboxTool
                                     var destinationFolder = process.GetFolder(process.currentFolder);
 
                                     ((Outlook.MailItem)mailItem).UnRead = false;
-                                    ((Outlook.MailItem)mailItem).Move(destinationFolder);
+                                    mailItem = ((Outlook.MailItem)mailItem).Move(destinationFolder);
                                     process.updateDB((Outlook.MailItem)mailItem, process.currentFolder);
 
                                     Outlook.MailItem nMail = ((Outlook.MailItem)mailItem).ReplyAll();
@@ -1383,10 +1390,10 @@ namespace InboxTool
 
                     objCmd.CommandText = "INSERT into SETTINGS(TITLE,CONTENT) VALUES('LastDate','" + DateTime.Now +"')";
                     objCmd.ExecuteNonQuery();
-                    objConnection.Close();
 
                     
                 }
+                objConnection.Close();
 
 
         }

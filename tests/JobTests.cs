@@ -316,6 +316,7 @@ namespace InboxTool.Tests
             Start(Mailbox());
             Assert.Equal(3, addIn.refreshCount);
             Assert.Empty(Sql("SELECT * FROM FOLDERS"));
+            Assert.Equal(System.Data.ConnectionState.Closed, ((SQLiteConnection)typeof(ThisAddIn).GetField("objConnection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(addIn)).State);
 
             Sql("UPDATE SETTINGS SET CONTENT='1' WHERE TITLE='RC'");
             Start(Mailbox());
