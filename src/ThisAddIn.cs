@@ -52,13 +52,13 @@ namespace InboxTool
         private Office.CommandBar oldBar = null;
         private Outlook._Application m_objApp = null;
         private Outlook.Explorer explorer = null;
-        private Office.CommandBarButton PacktCustomItem1a = null;
-        private Office.CommandBarButton PacktCustomItem2a = null;
-        private Office.CommandBarButton PacktCustomItem3a = null;
-        private Office.CommandBarButton PacktCustomItem4a = null;
-        private Office.CommandBarButton PacktCustomItem5a = null;
-        private Office.CommandBarButton PacktCustomItem5 = null;
-        private Office.CommandBarButton PacktCustomItem6 = null;
+        private Office.CommandBarButton moveButton = null;
+        private Office.CommandBarButton moveReplyButton = null;
+        private Office.CommandBarButton moveReplyMessageButton = null;
+        private Office.CommandBarButton replyDeleteButton = null;
+        private Office.CommandBarButton jumpButton = null;
+        private Office.CommandBarButton meetingButton = null;
+        private Office.CommandBarButton settingsButton = null;
 
         const string searchTag = "InboxTool";
         private DataSet set=new DataSet("my");
@@ -1446,13 +1446,13 @@ namespace InboxTool
             ctrlJHook.KeyPressed += new EventHandler<HookLibrary.KeyboardHookEventArgs>(ctrlJHook_KeyPressed);
 
             oldBar = explorer.CommandBars.Add(searchTag, missing, missing, true);
-            PacktCustomItem1a = addButton("Move to", ShowProcessDialog);
-            PacktCustomItem2a = addButton("Move and Reply", ShowProcessDialog);
-            PacktCustomItem3a = addButton("Move and Reply with Message", ShowProcessDialog);
-            PacktCustomItem4a = addButton("Reply and Delete", ShowProcessDialog);
-            PacktCustomItem5a = addButton("Jump", Jump);
-            PacktCustomItem5 = addButton("Meeting", CreateMeeting);
-            PacktCustomItem6 = addButton("Settings", ShowSettingsDialog);
+            moveButton = addButton("Move to", ShowProcessDialog);
+            moveReplyButton = addButton("Move and Reply", ShowProcessDialog);
+            moveReplyMessageButton = addButton("Move and Reply with Message", ShowProcessDialog);
+            replyDeleteButton = addButton("Reply and Delete", ShowProcessDialog);
+            jumpButton = addButton("Jump", Jump);
+            meetingButton = addButton("Meeting", CreateMeeting);
+            settingsButton = addButton("Settings", ShowSettingsDialog);
             oldBar.Visible = true;
         }
 
