@@ -262,7 +262,7 @@ namespace InboxTool
             try
             {
                 DateTime received = DateTime.Now;
-                long recv = 0;
+                long id = 0;
                 if (folder.ToUpper().IndexOf("SYNC ISSUES") > 0)
                 {
                     return;
@@ -318,7 +318,7 @@ namespace InboxTool
 
 
                 string mail = "";
-                string resentMail = "";
+                string recipients = "";
                 string subject = "";
                 bool bail = false;
 
@@ -338,7 +338,7 @@ namespace InboxTool
                         try
                         {
 
-                            resentMail = "";
+                            recipients = "";
                             for (int i2 = 1; i2 <= oMail.Recipients.Count; i2++)
                             {
 
@@ -346,23 +346,23 @@ namespace InboxTool
                                 {
                                     if (oMail.Recipients[i2].AddressEntry.AddressEntryUserType == Outlook.OlAddressEntryUserType.olExchangeUserAddressEntry)
                                     {
-                                        resentMail = resentMail + oMail.Recipients[i2].Name + ";";
+                                        recipients = recipients + oMail.Recipients[i2].Name + ";";
                                     }
                                     else
                                     {
-                                        resentMail = resentMail + oMail.Recipients[i2].Name + ";";
+                                        recipients = recipients + oMail.Recipients[i2].Name + ";";
                                     }
                                 }
                             }
-                            if (resentMail.Trim() == "")
+                            if (recipients.Trim() == "")
                             {
-                                resentMail = oMail.SenderName;
+                                recipients = oMail.SenderName;
                             }
 
                             mail = oMail.SenderName;
 
                             mail = mail.Replace("'", " ");
-                            resentMail = resentMail.Replace("'", " ");
+                            recipients = recipients.Replace("'", " ");
 
                             if (oMail.Subject == null)
                             {
@@ -409,7 +409,7 @@ namespace InboxTool
                                     if (objReader.Read())
                                     {
                                         received = objReader.GetDateTime(objReader.GetOrdinal("RECEIVED"));
-                                        recv = objReader.GetInt32(objReader.GetOrdinal("ID"));
+                                        id = objReader.GetInt32(objReader.GetOrdinal("ID"));
 
                                         found = true;
 
@@ -419,7 +419,7 @@ namespace InboxTool
 
                                     if (found && (item as Outlook.MailItem).ReceivedTime > received)
                                     {
-                                        objCmd.CommandText = "UPDATE FOLDERS SET RECEIVED='" + oMail.ReceivedTime + "', RECV=" + oMail.ReceivedTime.Ticks + " WHERE ID=" + recv;
+                                        objCmd.CommandText = "UPDATE FOLDERS SET RECEIVED='" + oMail.ReceivedTime + "', RECV=" + oMail.ReceivedTime.Ticks + " WHERE ID=" + id;
                                         objCmd.ExecuteNonQuery();
                                     }
                                     if (!found)
@@ -430,7 +430,7 @@ namespace InboxTool
                                             "INSERT INTO FOLDERS(FROMAD,FOLDER,RECEIVED,RECV,subject,recipients) VALUES('" + mail + "','" + sqlText(folder) + "','" +
                                                   oMail.ReceivedTime + "'," +
                                                   oMail.ReceivedTime.Ticks +
-                                                  ",'" + subject + "','" + resentMail + "')";
+                                                  ",'" + subject + "','" + recipients + "')";
                                         objCmd.ExecuteNonQuery();
 
                                     }
