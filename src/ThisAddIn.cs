@@ -80,7 +80,7 @@ namespace InboxTool
             // get the base folder path and 
             // append the name of the .sqlite file
             Uri ub1 = new Uri(exe.CodeBase);
-            string sourcePath = Path.Combine(Path.GetDirectoryName(ub1.LocalPath.ToString()), "IBT.sqlite");
+            string sourcePath = Path.Combine(Path.GetDirectoryName(ub1.LocalPath), "IBT.sqlite");
             if (!System.IO.Directory.Exists(folder))
             {
                 System.IO.Directory.CreateDirectory(folder);
@@ -103,7 +103,7 @@ namespace InboxTool
         {
           
 
-            explorer = (Outlook.Explorer)m_objApp.ActiveExplorer();
+            explorer = m_objApp.ActiveExplorer();
 
            
                 bool CancelDefault = false;
@@ -115,7 +115,7 @@ namespace InboxTool
         }
         void ctrlIHook_KeyPressed(object sender, HookLibrary.KeyboardHookEventArgs e)
         {
-            explorer = (Outlook.Explorer)m_objApp.ActiveExplorer();
+            explorer = m_objApp.ActiveExplorer();
 
            
                 bool CancelDefault = false;
@@ -127,7 +127,7 @@ namespace InboxTool
 
         void ctrlJHook_KeyPressed(object sender, HookLibrary.KeyboardHookEventArgs e)
         {
-            explorer = (Outlook.Explorer)m_objApp.ActiveExplorer();
+            explorer = m_objApp.ActiveExplorer();
 
           
                 bool CancelDefault = false;
@@ -235,7 +235,7 @@ namespace InboxTool
 
                         if (!exclude)
                         {
-                            LoopItems(folder.FullFolderPath.ToString(), folder, folder.Items,progress);
+                            LoopItems(folder.FullFolderPath, folder, folder.Items,progress);
                             if (recursive)
                             {
                                 loopFolders(progress, folder.Folders, folderStart, recursive);
@@ -417,7 +417,7 @@ namespace InboxTool
                                     objReader.Close();
 
 
-                                    if (found && (item as Outlook.MailItem).ReceivedTime > received)
+                                    if (found && oMail.ReceivedTime > received)
                                     {
                                         objCmd.CommandText = "UPDATE FOLDERS SET RECEIVED='" + oMail.ReceivedTime + "', RECV=" + oMail.ReceivedTime.Ticks + " WHERE ID=" + id;
                                         objCmd.ExecuteNonQuery();
@@ -686,7 +686,7 @@ namespace InboxTool
                         }
                         catch (Exception e)
                         {
-                            Console.Write(e.Message.ToString());
+                            Console.Write(e.Message);
                         }
                     }
                 }
@@ -1088,7 +1088,7 @@ namespace InboxTool
             if (process.currentFolder != "")
             {
                 
-                explorer.CurrentFolder = (Outlook.MAPIFolder)process.GetFolder(process.currentFolder);
+                explorer.CurrentFolder = process.GetFolder(process.currentFolder);
 
             }
                 
