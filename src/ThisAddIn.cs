@@ -75,7 +75,6 @@ namespace InboxTool
 
             //Get root path
             Assembly exe = Assembly.GetExecutingAssembly();
-            string targetPath = exe.Location;
 
             // get the base folder path and 
             // append the name of the .sqlite file
@@ -87,11 +86,10 @@ namespace InboxTool
             }
 
 
-            string source = @sourcePath;
             string target = System.IO.Path.Combine(folder, "IBT.sqlite");
 
             if (!System.IO.File.Exists(target))
-                System.IO.File.Copy(source, target);
+                System.IO.File.Copy(sourcePath, target);
 
 
            
@@ -535,17 +533,12 @@ namespace InboxTool
         public string connString()
         {
             string returnValue = "";
-            
-            Assembly exe = Assembly.GetExecutingAssembly();
-            string targetPath = exe.Location;
 
             // get the base folder path and 
             // append the name of the .sqlite file
-            Uri ub1 = new Uri(exe.CodeBase);
-
             string userLocation = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
-            string sourcePath = Path.Combine(userLocation, "InboxTool", "IBT.sqlite");
+            string sourcePath = Path.Combine(userLocation, searchTag, "IBT.sqlite");
 
 
             returnValue = "Version=3;New=False;Compress=True;";
