@@ -381,7 +381,6 @@ namespace InboxTool
                             if (mail != "")
                             {
 
-                                objCmd.CommandText = "";
 
                                 //Index subject for ONLY last 6 months
                                 if (oMail.ReceivedTime < DateTime.Now.AddDays(-(180)))
@@ -624,7 +623,6 @@ namespace InboxTool
                             //Clean any prefixes ( FWD, REPLY, etc from subject)
                             subject = s_CleanSubjectRegex.Replace(subject, "");
 
-                            objCmd.CommandText = "";
          
                             //CHECK subject and recipient first
                             objCmd.CommandText = "SELECT * FROM FOLDERS WHERE ((recipients like '%" + address + "%') or FROMAD='" + address + "') and subject='" + subject + "' order by RECV DESC";
@@ -659,7 +657,6 @@ namespace InboxTool
 
 
                             //CHECK by sender only
-                            objCmd.CommandText = "";
                             objCmd.CommandText = "SELECT * FROM FOLDERS WHERE FROMAD='" + address + "'   order by RECV DESC  limit 20";
                             objReader = objCmd.ExecuteReader();
 
@@ -691,7 +688,6 @@ namespace InboxTool
             if (what == "LATEST")
             {
 
-                objCmd.CommandText = "";
                 objCmd.CommandText = "select folder from folders order by RECV DESC";
                 objReader = objCmd.ExecuteReader();
 
@@ -712,7 +708,6 @@ namespace InboxTool
             if (what == "ALL")
             {
 
-                objCmd.CommandText = "";
                 objCmd.CommandText = "select distinct folder from folders";
                 objReader = objCmd.ExecuteReader();
 
