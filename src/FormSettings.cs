@@ -13,7 +13,7 @@ namespace InboxTool
         private static string[] captions = { "E-mail", "License code", "Move to: Ctrl +", "Move and Reply: Ctrl +", "Jump: Ctrl +", "Ignored folders (;)", "Refresh index (months)" };
 
         private ThisAddIn addIn;
-        private TextBox[] fields = new TextBox[7];
+        private TextBox[] fields = new TextBox[titles.Length];
 
         public FormSettings()
         {
