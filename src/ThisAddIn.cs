@@ -158,7 +158,6 @@ namespace InboxTool
                 {
                     try
                     {
-                        exclude=false;
                         //SYNC ISSUES
                         exclude = !isFolderOk(folder.FullFolderPath);
                        
@@ -209,7 +208,6 @@ namespace InboxTool
                 {
                     try
                     {
-                        exclude = false;
 
 
 
