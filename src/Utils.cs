@@ -17,8 +17,7 @@ namespace InboxTool
         /// <returns>string</returns>
         public string checkString(string tekst)
 	{
-		string p = "";
-            p = tekst;
+		string p = tekst;
             p = p.Replace("'", "");
             p = p.Replace("\"", "");
             p = p.Replace("<", "");
@@ -34,8 +33,7 @@ namespace InboxTool
         /// <returns>string</returns>
         public string stripString(string tekst)
         {
-            string p = "";
-            p = tekst;
+            string p = tekst;
             p = p.Replace("<", " ");
             p = p.Replace(">", " ");
             return p;
